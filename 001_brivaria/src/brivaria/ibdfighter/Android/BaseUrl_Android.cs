@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using brivaria.ibdfighter;
+
+
+namespace brivaria.ibdfighter.Android
+{
+    public class BaseUrl_Android : IBaseUrl
+    {
+
+        public string Get()
+        {
+            // Android serves files bundled under Assets from this prefix; relative names append
+            // after the slash.
+            return "file:///android_asset/";
+        }
+
+    }
+}
