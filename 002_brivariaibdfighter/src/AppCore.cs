@@ -16,7 +16,7 @@ namespace brivaria.ibdfighter
     {
         private static int syncCounter = 0;
         public CloudServiceHelper cloudServiceHelper { get; private set; }
-        public Category GoingFrom = Category.None;
+        public Category GoingFrom = Category.nothing;
         public bool ForgottenPasswordProcessing = false;
         static DatabaseHelper database;
         public static DatabaseHelper Database
@@ -291,9 +291,9 @@ namespace brivaria.ibdfighter
             try
             {
 
-                // Category.None saves the entry without changing the last-event category and
+                // Category.nothing saves the entry without changing the last-event category and
                 // timestamp kept in the context.
-                if (eCat != Category.None)
+                if (eCat != Category.nothing)
                 {
                     App.context.LastEventCategory = eCat;
                     App.context.LastEventTimestamp = item.EventTimestamp;
@@ -651,7 +651,7 @@ namespace brivaria.ibdfighter
             brivaria.ibdfighter.Helpers.Settings.Clear();
             App.profile = new UserProfile();
             App.settings = new UserSettings();
-            App.context = new AppContext();
+            App.context = new Helper.AppContext();
             App.context.InstallGuid = Guid.NewGuid();
             App.context.Save();
             App.storeService?.DeleteCredentials();

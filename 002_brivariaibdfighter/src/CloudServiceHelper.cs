@@ -14,7 +14,7 @@ namespace brivaria.ibdfighter
     /// </summary>
     public class CloudServiceHelper
     {
-        private const string SERVICE_URL = "https://api.service.example";
+        private static readonly string SERVICE_URL = System.Environment.GetEnvironmentVariable("IBDFIGHTER_SERVICE_URL") ?? "https://api.service.example";
         private const string ENDPOINT_TABLESYNC = "/v3/table-sync/exec";
         private const string ENDPOINT_RECIPES = "/v3/food/recipes";
         private const string ENDPOINT_INGREDIENTS = "/v3/food/ingredients";

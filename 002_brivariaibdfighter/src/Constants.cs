@@ -28,7 +28,7 @@ namespace brivaria.ibdfighter
         public static string AppID = "com.brivaria.ibdfighter";
         public static string AppInstallerID = "com.brivaria.ibdfighter.installer";
 
-        public static string GoogleAnalytics_URL = "https://www.google-analytics.com/collect";
+        public static string GoogleAnalytics_URL = System.Environment.GetEnvironmentVariable("IBDFIGHTER_ANALYTICS_URL") ?? "https://www.google-analytics.com/collect";
 
         public static string GOOGLE_PLAY_URL = "http://play.google.com/store/apps/details?id=com.brivaria.ibdfighter";
         public static string APPSTORE_URL = "itms://itunes.apple.com/us/app/ibd-fighter/id1292798637?mt=8";

@@ -6,6 +6,15 @@ namespace brivaria.ibdfighter
 {
 	public partial class DateTimeSelector : ContentPage
 	{
+		private Grid MainGrid2;
+		private BoxView HeaderLine;
+		private Label recordTitle, labelNow, EventTypeLabel;
+		private Image CategoryIcon;
+		private StackLayout eventNow, eventNowCheck, eventLater, eventLaterCheck, eventLaterMore, fromTo, linkChangeEventType;
+		private TimePicker timepick, timepick1a, timepick1b;
+		private DatePicker datepick, datepick1a, datepick1b;
+		private Button ButtonNext;
+
 		private void InitializeComponent ()
 		{
 			Title = Translate ("txt_app_header");

@@ -3,10 +3,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using UnitsNet;
 using UnitsNet.Units;
-using brivaria.ibdfighter.Entities;
 using brivaria.ibdfighter.Helper;
 using Newtonsoft.Json;
-using Plugin.InAppBilling;
 using System.Net.Http;
 
 namespace brivaria.ibdfighter

@@ -9,6 +9,14 @@ namespace brivaria.ibdfighter
 {
 	public partial class HomePage : ContentPage
 	{
+		private Category selectedCategory;
+		private Toaster ActiveToaster;
+
+		public HomePage()
+		{
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Runs every time the page becomes visible, including on return from a recording page, so
 		/// each visit first resets all last-entry markers and then rebuilds them from stored state.
@@ -460,14 +468,14 @@ namespace brivaria.ibdfighter
 
 		/// <summary>
 		/// All category buttons follow the same rule: when the stored default event type is
-		/// DateTime, the user picks the event type first; otherwise the date and time picker opens
+		/// nothing, the user picks the event type first; otherwise the date and time picker opens
 		/// directly with the stored type.
 		/// </summary>
 		private async void Relax_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.RelaxDefaultEventType == EventTypes.DateTime)
+			if (App.context.RelaxDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.relax, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.relax, bModalMode: false));
 			}
 			else
 			{
@@ -477,9 +485,9 @@ namespace brivaria.ibdfighter
 
 		private async void Mood_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.MoodDefaultEventType == EventTypes.DateTime)
+			if (App.context.MoodDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.mood, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.mood, bModalMode: false));
 			}
 			else
 			{
@@ -489,9 +497,9 @@ namespace brivaria.ibdfighter
 
 		private async void Sport_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.SportDefaultEventType == EventTypes.DateTime)
+			if (App.context.SportDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.sport, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.sport, bModalMode: false));
 			}
 			else
 			{
@@ -501,9 +509,9 @@ namespace brivaria.ibdfighter
 
 		private async void Weight_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.WeightDefaultEventType == EventTypes.DateTime)
+			if (App.context.WeightDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.weight, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.weight, bModalMode: false));
 			}
 			else
 			{
@@ -513,9 +521,9 @@ namespace brivaria.ibdfighter
 
 		private async void Sleep_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.SleepDefaultEventType == EventTypes.DateTime)
+			if (App.context.SleepDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.sleep, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.sleep, bModalMode: false));
 			}
 			else
 			{
@@ -525,9 +533,9 @@ namespace brivaria.ibdfighter
 
 		private async void Cigarette_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.CigaretteDefaultEventType == EventTypes.DateTime)
+			if (App.context.CigaretteDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.cigarette, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.cigarette, bModalMode: false));
 			}
 			else
 			{
@@ -537,9 +545,9 @@ namespace brivaria.ibdfighter
 
 		private async void Medicaments_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.MedicinessDefaultEventType == EventTypes.DateTime)
+			if (App.context.MedicinessDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.drugs, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.drugs, bModalMode: false));
 			}
 			else
 			{
@@ -549,9 +557,9 @@ namespace brivaria.ibdfighter
 
 		private async void Drink_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.DrinkDefaultEventType == EventTypes.DateTime)
+			if (App.context.DrinkDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.drink, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.drink, bModalMode: false));
 			}
 			else
 			{
@@ -561,9 +569,9 @@ namespace brivaria.ibdfighter
 
 		private async void Food_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.FoodDefaultEventType == EventTypes.DateTime)
+			if (App.context.FoodDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.food, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.food, bModalMode: false));
 			}
 			else
 			{
@@ -573,9 +581,9 @@ namespace brivaria.ibdfighter
 
 		private async void Symptom_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.SymptomDefaultEventType == EventTypes.DateTime)
+			if (App.context.SymptomDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.symptom, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.symptom, bModalMode: false));
 			}
 			else
 			{
@@ -585,9 +593,9 @@ namespace brivaria.ibdfighter
 
 		private async void Stress_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.StressDefaultEventType == EventTypes.DateTime)
+			if (App.context.StressDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.stress, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.stress, bModalMode: false));
 			}
 			else
 			{
@@ -597,9 +605,9 @@ namespace brivaria.ibdfighter
 
 		private async void Toilet_Clicked(object sender, EventArgs e)
 		{
-			if (App.context.ToiletDefaultEventType == EventTypes.DateTime)
+			if (App.context.ToiletDefaultEventType == EventType.nothing)
 			{
-				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.toilet, newRecord: false));
+				await App.apc.PushAsync(base.Navigation, new EventTypeSelector(Category.toilet, bModalMode: false));
 			}
 			else
 			{

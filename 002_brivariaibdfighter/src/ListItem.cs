@@ -1,5 +1,4 @@
 using System;
-using PrivedexStraightUltraV2.Views;
 using Xamarin.Forms;
 
 namespace brivaria.ibdfighter

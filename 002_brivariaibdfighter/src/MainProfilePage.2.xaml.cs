@@ -6,6 +6,10 @@ namespace brivaria.ibdfighter
 {	
 	public partial class MainProfilePage : ContentPage
 	{	
+		private Grid MainGrid4;
+		private Label label_email, label_gender, label_disease, label_treatment, label_height, label_heightunit, label_weight, label_weightunit, label_age;
+		private StackLayout Logout, changepwd, manageSubscription, changeDetails;
+
 		/// <summary>
 		/// Builds the whole page in code and assigns the named fields (label_email, Logout,
 		/// changepwd, manageSubscription, changeDetails and the detail labels), which other members

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using brivaria.ibdfighter.Helper;
 using Xamarin.Forms;
-using ValnoVex.Model; //contains all the items
 using brivaria.ibdfighter.TxtResources;
 
 namespace brivaria.ibdfighter

@@ -6,6 +6,10 @@ using Xamarin.Forms.Xaml;
 namespace brivaria.ibdfighter
 {
     public partial class MoodPage : ContentPage {
+        private StackLayout Scale0, Scale1, Scale2, Scale3, Scale4, Scale5;
+        private Image IconStress;
+        private Grid MainGrid2;
+
         /// <summary>
         /// Builds in code the mood screen: a header grid (title left, icon right), a one-row
         /// special scale, then a five-row common scale. Scale0 through Scale5 are styled cells that

@@ -152,7 +152,7 @@ namespace brivaria.ibdfighter
             // This sits outside the try, so the delete event is tracked even when the removal
             // above threw. The model and version are reported only when platformInfo is set;
             // otherwise "unknown" is sent.
-            App.apc.GA_TrackEvent(App.storeService.UserGuid, "RecordDelete", App.platformInfo != null ? App.platformInfo.GetModel() + " (ver: " + App.platformInfo.GetVersion() + ")" : "unknown");
+            App.apc.GA_TrackEvent(App.storeService.UserGuid, "RecordDelete", App.platformInfo != null ? App.platformInfo.GetModel() + " (ver: " + App.platformInfo.GetVersion() + ")" : "unknown", "", 0);
         }
 
         protected async override void OnAppearing()

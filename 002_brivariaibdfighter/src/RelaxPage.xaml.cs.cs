@@ -59,8 +59,7 @@ namespace brivaria.ibdfighter
 
                         hlf.GestureRecognizers.Add(new TapGestureRecognizer
                         {
-                            Command = null,
-                            Tapped = (s, e) => ProcessEntry(item_r.Id, item_r.Text)
+                            Command = new Command(() => ProcessEntry(item_r.Id, item_r.Text))
                         });
 
                         lastValuesGrid.Children.Add(hlf, 0, j);
@@ -90,8 +89,7 @@ namespace brivaria.ibdfighter
 
 					hlf.GestureRecognizers.Add(new TapGestureRecognizer
 					{
-						Command = null,
-						Tapped = (s, e) => ProcessEntry(item_r.item_id, item_r.getText())
+						Command = new Command(() => ProcessEntry(item_r.item_id, item_r.getText()))
 					});
 
 					relaxGrid.Children.Add(hlf, 0, i);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using ExtensionMethods;
 
 using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ namespace brivaria.ibdfighter
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 	
-	[XamlFilePathAttribute("CategoryPages\\SymptomPage1.xaml")]
 	public partial class SymptomPage1 : ContentPage
 	{
 		private UserRecord record;

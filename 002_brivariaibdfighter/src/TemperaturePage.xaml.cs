@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnitsNet;
 using UnitsNet.Units;
 using Xamarin.Forms;
-using static brivaria.ibdfighter.Helper;
+using brivaria.ibdfighter.Helper;
 
 namespace brivaria.ibdfighter
 {
