@@ -14,7 +14,7 @@ namespace IBDFighter.Tests
         public LastSelectionTests()
         {
             var home = Path.Combine(Path.GetTempPath(), "ibdfighter-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using brivaria.ibdfighter;
+[assembly: Xamarin.Forms.Dependency(typeof(brivaria.ibdfighter.SaveAndLoad_Android))]
 
 namespace brivaria.ibdfighter
 {

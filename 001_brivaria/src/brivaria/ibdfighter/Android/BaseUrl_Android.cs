@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using brivaria.ibdfighter;
+[assembly: Dependency(typeof(brivaria.ibdfighter.Android.BaseUrl_Android))]
 
 
 namespace brivaria.ibdfighter.Android

@@ -1,6 +1,7 @@
 using System.Linq;
 using Xamarin.Auth;
 using Xamarin.Forms;
+[assembly: Dependency(typeof(brivaria.ibdfighter.Android.CredentialsService))]
 
 
 namespace brivaria.ibdfighter.Android

@@ -11,7 +11,7 @@ namespace brivaria.ibdfighter.Android
         public string GetModel()
         {
             // Manufacturer and model joined by one space.
-            return $"{global::Android.OS.Build.Manufacturer} {global::Android.OS.Build.Model}";
+            return $"{(global::Android.OS.Build.Manufacturer)} {(global::Android.OS.Build.Model)}";
         }
         public string GetVersion()
         {

@@ -3,6 +3,7 @@ using System.IO;
 using SQLite;
 using Xamarin.Forms;
 using IBDFighter.Android;
+[assembly: Dependency(typeof(brivaria.ibdfighter.Android.SQLite_Android))]
 
 namespace brivaria.ibdfighter.Android
 {

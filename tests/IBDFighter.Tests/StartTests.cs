@@ -1,0 +1,34 @@
+using Xunit;
+
+namespace IBDFighter.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void WithoutAnAccountTheLoginPageOpensAndLeadsToTheEmailPage()
+        {
+            using var phone = new Phone(null);
+            phone.WaitFor("Page MainLoginPage", "Button EmailSignIn");
+            phone.Do("tap EmailSignIn").WaitFor("Page EmailLoginPage", "Entry emailaddress");
+        }
+
+        [Fact]
+        public void SignedInTheMainPageOpensWithHomeAndLaunchModeOneShowsObservations()
+        {
+            using var backend = new Backend();
+            string home;
+            using (var phone = new Phone(backend))
+            {
+                phone.Register("start@example.com").FinishWizard();
+                home = phone.Home;
+            }
+            using (var phone = new Phone(backend, home))
+            {
+                phone.WaitFor("Page HomePage", "IconToilet");
+                phone.Do("menu").WaitFor("Page HamburgerPage");
+            }
+            using (var phone = new Phone(backend, home, "1"))
+                phone.WaitFor("Page AnalysisPage");
+        }
+    }
+}
