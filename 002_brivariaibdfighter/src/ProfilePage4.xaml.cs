@@ -62,7 +62,7 @@ namespace brivaria.ibdfighter
                 }
                 else
                 {
-                    ((MainPage)Application.Current.MainPage).Detail = new NavigationPage(new MainProfilePage(true))
+                    ((MainPage)Application.Current.MainPage).Detail = new NavigationPage(new MainProfilePage(false))
                     {
                         BarBackgroundColor = Constants.BarBackgroundColor,
                         BarTextColor = Constants.BarTextColor
