@@ -428,7 +428,7 @@ namespace brivaria.ibdfighter
                 recRow.Children.Add(c0);
                 recRow.Children.Add(new Label { Text = delele_rec.Details, VerticalOptions = LayoutOptions.Center, Style = (Style)Application.Current.Resources["labelSecondaryParagraphStyle"] });
                 StackLayout c2 = new StackLayout { Padding = new Thickness(9, 11, 0, 11), Orientation = StackOrientation.Horizontal };
-                c2.Children.Add(new Image { Source = "ic_remove.png", HeightRequest = 17, HorizontalOptions = LayoutOptions.EndAndExpand, VerticalOptions = LayoutOptions.StartAndExpand });
+                c2.Children.Add(new Image { Source = "ic_remove.png", AutomationId = "RemoveRecord", HeightRequest = 17, HorizontalOptions = LayoutOptions.EndAndExpand, VerticalOptions = LayoutOptions.StartAndExpand });
 
                 TapGestureRecognizer delRogerThat1 = new TapGestureRecognizer();
                 // The item is first removed from deletable_data and the grid is rebuilt from what
