@@ -28,7 +28,7 @@ namespace brivaria.ibdfighter
         public static IPlatformInfo platformInfo;
 
         /// <summary>
-        /// Startup runs in this order: styles, platform services, core, context and launch counter,
+        /// Startup runs in this order: styles, platform services, context and launch counter, core,
         /// and finally either the signed-in main page or the login page.
         /// </summary>
         public App(string launchmode)
@@ -50,10 +50,6 @@ namespace brivaria.ibdfighter
                     return;
                 }
 
-                // The AppCore must be initialised before context.Load and before AppCore.Database
-                // is read below, because both depend on the state it sets up.
-                apc.Initialize();
-
                 context.Load();
                 // An empty GUID means no install identifier has been stored yet. A new one is
                 // created once and saved on the next line, so later launches keep the same value.
@@ -64,6 +60,11 @@ namespace brivaria.ibdfighter
                 // the stored count already includes this launch.
                 context.LaunchCount++;
                 context.Save();
+
+                // The AppCore must be initialised after context.Load, whose stored values would
+                // otherwise overwrite the version check's answer and the install id and launch count
+                // it sends, and before AppCore.Database is read below.
+                apc.Initialize();
 
                 // A user counts as signed in only when the stored user GUID is neither null nor
                 // empty. Any other value sends them to the main page, and the login screen is

@@ -73,14 +73,14 @@ namespace IBDFighter.Tests
         readonly Process process;
         public readonly string Url;
 
-        public Backend()
+        public Backend(string args = "")
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Url = "http://127.0.0.1:" + port;
-            process = Built.Start(Built.Dll("Backend", "Backend"), "--urls " + Url, null, output);
+            process = Built.Start(Built.Dll("Backend", "Backend"), "--urls " + Url + " " + args, null, output);
             var deadline = DateTime.Now.AddSeconds(30);
             while (!Output.Contains("Now listening"))
             {
