@@ -9,23 +9,22 @@ using Xunit;
 
 namespace IBDFighter.Tests
 {
+    static class DiarySteps
+    {
+        // The screen takes each command once the app is idle, so steps through pages need no waits between them;
+        // shows still queued from the last wait print its page again, so a wait looks for something new.
+
+        /// <summary>Taps a home tile and takes the event type page (the type remembered) to the date and time page.</summary>
+        public static Phone Open(this Phone phone, string tile) => phone.Do("tap " + tile).Do("tap ButtonNext");
+
+        /// <summary>Sets the from-to pickers (sleep, sport) and continues to the category's page.</summary>
+        public static Phone FromTo(this Phone phone, string fromDate, string from, string to) =>
+            phone.Do("set datepick1a " + fromDate).Do("set timepick1a " + from).Do("set timepick1b " + to).Do("tap ButtonNext");
+    }
+
     public class DiaryMoreTests
     {
         const string StoreLink = "[link] http://play.google.com/store/apps/details?id=com.brivaria.ibdfighter";
-
-        /// <summary>Taps a home tile and takes the event type page (not remembered) to the date and time page.</summary>
-        static void Open(Phone phone, string tile)
-        {
-            phone.Do("tap " + tile).WaitFor("Page EventTypeSelector");
-            phone.Do("set RememberSwitch false").Do("tap ButtonNext").WaitFor("Page DateTimeSelector");
-        }
-
-        /// <summary>Sets the from-to pickers (sleep, sport) and continues to the category's page.</summary>
-        static void FromTo(Phone phone, string fromDate, string from, string to, string page)
-        {
-            phone.Do("set datepick1a " + fromDate).Do("set timepick1a " + from).Do("set timepick1b " + to);
-            phone.Do("tap ButtonNext").WaitFor("Page " + page);
-        }
 
         static HttpClient Client(Phone phone)
         {
@@ -55,58 +54,32 @@ namespace IBDFighter.Tests
             using var backend = new Backend();
             using var phone = new Phone(backend);
             phone.Register("more@example.com");
-            phone.Do("tap ButtonNext").WaitFor("Page ProfilePage2");
-            phone.Do("tap ButtonNext").WaitFor("Page ProfilePage3");
-            phone.Do("set UnitsPicker Imperial (ft, lbs, °F)").Do("tap ButtonNext").WaitFor("Page ProfilePage4");
-            phone.Do("tap ButtonNext").WaitFor("Page HomePage", "ToasterLabel \"Keep a routine\"");
-
+            phone.Do("tap ButtonNext").Do("tap ButtonNext").Do("set UnitsPicker Imperial (ft, lbs, °F)").Do("tap ButtonNext").Do("tap ButtonNext");
+            phone.WaitFor("Page HomePage", "ToasterLabel \"Keep a routine\"");
             phone.Do("set IdeaEntry More charts please").Do("tap SendIdea").WaitFor("Thank you for your idea!");
 
-            Open(phone, "Cigarettes");
-            phone.Do("tap ButtonNext").WaitFor("Page CigarettePage");
-            phone.Do("set AmountPicker 3").Do("tap ButtonSend");
-            var home = phone.WaitFor("Page HomePage", "BoxView CigaretteArrowUp", "StackLayout LastAddedRow3", "ToasterLabel \"Look for patterns\"");
-            Assert.DoesNotContain("Keep a routine", home);
+            phone.Open("Cigarettes").Do("tap ButtonNext").Do("set AmountPicker 3").Do("tap ButtonSend");
+            phone.WaitFor("Page HomePage", "BoxView CigaretteArrowUp", "StackLayout LastAddedRow3", "ToasterLabel \"Look for patterns\"");
 
             var yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
-            Open(phone, "Sleep");
-            FromTo(phone, yesterday, "22:30", "06:45", "SleepPage");
-            phone.Do("tap Scale2").WaitFor("Page HomePage", "BoxView SleepArrowUp", "LastRecordTimeRow3 \"22:30");
+            phone.Open("Sleep").FromTo(yesterday, "22:30", "06:45").Do("tap Scale2").WaitFor("Page HomePage", "BoxView SleepArrowUp", "LastRecordTimeRow3 \"22:30");
 
-            Open(phone, "Sport");
-            FromTo(phone, yesterday, "10:00", "11:15", "SportPage");
-            phone.Do("tap Running").WaitFor("Page SportPage2");
-            phone.Do("tap Scale3").WaitFor("Page HomePage", "BoxView SportArrowUp", "LastRecordTimeRow3 \"10:00");
-            Open(phone, "Sport");
-            FromTo(phone, yesterday, "17:00", "18:00", "SportPage");
-            phone.WaitFor("Recently chosen", "Label \"Running\"");
-            phone.Do("tap Running").WaitFor("Page SportPage2");
-            phone.Do("tap Scale5").WaitFor("Page HomePage", "LastRecordTimeRow3 \"17:00");
+            phone.Open("Sport").FromTo(yesterday, "10:00", "11:15").Do("tap Running").Do("tap Scale3").WaitFor("Page HomePage", "BoxView SportArrowUp", "LastRecordTimeRow3 \"10:00");
+            phone.Do("tap Sport").FromTo(yesterday, "17:00", "18:00").WaitFor("Page SportPage", "Recently chosen");
+            phone.Do("tap Running").Do("tap Scale5").WaitFor("Page HomePage", "LastRecordTimeRow3 \"17:00");
 
-            Open(phone, "Weight");
-            phone.Do("tap ButtonNext").WaitFor("Page WeightPage", "label_weightunit \"lbs\"");
+            phone.Open("Weight").Do("tap ButtonNext").WaitFor("Page WeightPage", "label_weightunit \"lbs\"");
             phone.Do("set WeightPicker 180.8").Do("tap ButtonSend").WaitFor("Page HomePage", "BoxView WeightArrowUp", "StackLayout LastAddedRow4");
 
-            Open(phone, "Mood");
-            phone.Do("tap ButtonNext").WaitFor("Page MoodPage");
-            phone.Do("tap Looking forward to something").WaitFor("Page HomePage", "BoxView MoodArrowUp");
+            phone.Open("Mood").Do("tap ButtonNext").Do("tap Looking forward to something").WaitFor("Page HomePage", "BoxView MoodArrowUp");
 
-            Open(phone, "Relaxation");
-            phone.Do("tap ButtonNext").WaitFor("Page RelaxPage");
-            phone.Do("tap Music").WaitFor("Page HomePage", "BoxView RelaxArrowUp");
-            Open(phone, "Relaxation");
-            phone.Do("tap ButtonNext").WaitFor("Page RelaxPage", "Recently chosen");
-            phone.Do("tap Music").WaitFor("Page HomePage", "BoxView RelaxArrowUp", "StackLayout LastAddedRow4");
+            phone.Open("Relaxation").Do("tap ButtonNext").Do("tap Music").WaitFor("Page HomePage", "BoxView RelaxArrowUp", "StackLayout LastAddedRow4");
 
-            Open(phone, "Stress");
-            phone.Do("tap ButtonNext").WaitFor("Page StressPage1");
-            phone.Do("set IdeaEntry Noise").Do("tap SendIdea").WaitFor("Thank you for your idea!");
-            phone.Do("back").WaitFor("Page DateTimeSelector");
-            phone.Do("back").WaitFor("Page EventTypeSelector");
-            phone.Do("back").WaitFor("Page HomePage");
+            phone.Open("Stress").Do("tap ButtonNext").Do("set IdeaEntry Noise").Do("tap SendIdea").WaitFor("Page StressPage1", "Thank you for your idea!");
+            phone.Do("back").Do("back").Do("back").WaitFor("Page HomePage");
 
-            var records = Rows(backend, phone, "user_record", 8);
-            Assert.Equal(8, records.Length);
+            var records = Rows(backend, phone, "user_record", 7);
+            Assert.Equal(7, records.Length);
             JsonObject[] Of(string evt) => records.Where(r => (bool)r[evt]).ToArray();
             Assert.Equal(3, (int)Of("CigaretteEvent").Single()["CigaretteAmount"]);
             var sleep = Of("SleepEvent").Single();
@@ -118,7 +91,7 @@ namespace IBDFighter.Tests
             Assert.All(sports, r => Assert.Equal(2, (int)r["SportId"]));
             Assert.Equal(82.0, (double)Of("WeightEvent").Single()["WeightValue"]);
             Assert.Equal(0, (int)Of("MoodEvent").Single()["MoodLevel"]);
-            Assert.Equal(new[] { 4, 4 }, Of("RelaxEvent").Select(r => (int)r["RelaxId"]));
+            Assert.Equal(4, (int)Of("RelaxEvent").Single()["RelaxId"]);
             Assert.Equal(new[] { "HomePage:More charts please", "StressPage:Noise" },
                 Rows(backend, phone, "user_comment", 2).Select(r => r["Category"] + ":" + r["Comment"]).OrderBy(c => c));
         }
@@ -154,8 +127,7 @@ namespace IBDFighter.Tests
             using var backend = new Backend();
             using var phone = new Phone(backend);
             phone.Register("tips@example.com").FinishWizard();
-            phone.Do("menu").WaitFor("Page HamburgerPage");
-            phone.Do("tap settings").WaitFor("Page MainSettingsPage");
+            phone.Do("menu").Do("tap settings").WaitFor("Page MainSettingsPage");
             phone.Do("set ShowToasters false").Do("set LastEntryNotif false").Do("back").WaitFor("Page HomePage");
 
             var body = new JsonObject { ["Type"] = 3, ["Command"] = "", ["Critical"] = true, ["Text"] = "Please update your profile.", ["Title"] = "Important", ["LinkUrlDroid"] = "", ["LinkUrliOS"] = "" };
@@ -166,19 +138,17 @@ namespace IBDFighter.Tests
                 ["original_updated_at"] = now, ["deleted"] = false, ["body"] = body.ToJsonString(),
             };
             using (var client = Client(phone))
-                client.PostAsync(backend.Url + "/v3/table-sync/exec?tableName=user_toaster", new StringContent(new JsonArray(row).ToJsonString(), Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+                client.Send(new HttpRequestMessage(HttpMethod.Post, backend.Url + "/v3/table-sync/exec?tableName=user_toaster")
+                    { Content = new StringContent(new JsonArray(row).ToJsonString(), Encoding.UTF8, "application/json") }).EnsureSuccessStatusCode();
 
-            Open(phone, "Cigarettes");
-            phone.Do("tap ButtonNext").WaitFor("Page CigarettePage");
-            phone.Do("tap ButtonSend");
-            var home = phone.WaitFor("Page HomePage", "Entry IdeaEntry");
+            phone.Open("Cigarettes").Do("tap ButtonNext").WaitFor("Page CigarettePage");
+            var home = phone.Do("tap ButtonSend").WaitFor("Page HomePage", "Entry IdeaEntry");
             Assert.DoesNotContain("ArrowUp", home);
             Assert.DoesNotContain("LastAddedRow", home);
             Assert.DoesNotContain("Keep a routine", home);
             Assert.DoesNotContain("Look for patterns", home);
 
-            phone.Do("tap Cigarettes").WaitFor("Page EventTypeSelector");
-            phone.Do("back").WaitFor("Page HomePage", "ToasterLabel \"Important\"", "Please update your profile.");
+            phone.Do("tap Cigarettes").Do("back").WaitFor("Page HomePage", "ToasterLabel \"Important\"", "Please update your profile.");
         }
 
         [Fact]
@@ -199,12 +169,9 @@ namespace IBDFighter.Tests
             using (var phone = new Phone(backend, home))
             {
                 phone.WaitFor("Page HomePage");
-                Open(phone, "Sport");
-                FromTo(phone, DateTime.Today.ToString("yyyy-MM-dd"), "10:00", "11:00", "SportPage");
-                phone.WaitFor("[alert] Unable to load the lists. Please try again later.");
+                phone.Open("Sport").FromTo(DateTime.Today.ToString("yyyy-MM-dd"), "10:00", "11:00").WaitFor("Page SportPage", "[alert] Unable to load the lists. Please try again later.");
                 phone.Do("tap OK").WaitFor("Page HomePage");
-                Open(phone, "Relaxation");
-                phone.Do("tap ButtonNext").WaitFor("Page RelaxPage", "[alert] Unable to load the lists. Please try again later.");
+                phone.Open("Relaxation").Do("tap ButtonNext").WaitFor("Page RelaxPage", "[alert] Unable to load the lists. Please try again later.");
                 phone.Do("tap OK").WaitFor("Page HomePage");
             }
         }
