@@ -82,30 +82,30 @@ namespace IBDFighter.Tests
             using var phone = new Phone(backend);
             phone.Register("lists@example.com").FinishWizard();
 
-            Open(phone, "IconStress", "Page StressPage1", true);
+            Open(phone, "Stress", "Page StressPage1", true);
             phone.Do("tap Money").WaitFor("Page StressPage2");
             phone.Do("tap Scale4").WaitFor("Page HomePage", "BoxView StressArrowUp", "StackLayout LastAddedRow1");
 
-            Open(phone, "IconSymptom", "Page SymptomPage1", true);
+            Open(phone, "Symptom", "Page SymptomPage1", true);
             phone.Do("tap Bloating").WaitFor("Page SymptomPage2");
             phone.Do("tap Scale2").WaitFor("Page HomePage", "BoxView SymptomArrowUp");
-            Open(phone, "IconSymptom", "Page SymptomPage1");
+            Open(phone, "Symptom", "Page SymptomPage1");
             phone.Do("tap Fever").WaitFor("Page TemperaturePage", "Body temperature in °C");
             phone.Do("set DegreePicker 38.2").Do("tap ButtonSend").WaitFor("Page HomePage");
 
-            Open(phone, "IconDrink", "Page DrinkPage", true);
+            Open(phone, "Drink", "Page DrinkPage", true);
             phone.Do("set DrinkPicker Water").Do("set AmountPicker 250").Do("tap ButtonSend").WaitFor("Page HomePage", "BoxView DrinkArrowUp", "StackLayout LastAddedRow2");
-            Open(phone, "IconMedicaments", "Page MedicamentsPage", true);
+            Open(phone, "Medication", "Page MedicamentsPage", true);
             phone.Do("set MedicamentsPicker Budesonide").Do("set AmountPicker 500").Do("tap ButtonSend").WaitFor("Page HomePage", "BoxView MedicamentsArrowUp");
 
             // The last selections come back and post the same entry again.
-            Open(phone, "IconSymptom", "Page SymptomPage1");
+            Open(phone, "Symptom", "Page SymptomPage1");
             phone.WaitFor("Recently chosen", "Label \"Fever\"\nLabel \"Bloating\"\nLabel \"Choose a symptom\"");
             phone.Do("back").WaitFor("Page DateTimeSelector");
             phone.Do("back").WaitFor("Page HomePage");
-            Open(phone, "IconDrink", "Page DrinkPage");
+            Open(phone, "Drink", "Page DrinkPage");
             phone.Do("tap Water 250 ml").WaitFor("Page HomePage");
-            Open(phone, "IconMedicaments", "Page MedicamentsPage");
+            Open(phone, "Medication", "Page MedicamentsPage");
             phone.Do("tap Budesonide 500 mg").WaitFor("Page HomePage");
 
             var records = Records(backend, phone.Home, 7);
@@ -134,12 +134,12 @@ namespace IBDFighter.Tests
                 phone.Do("set UnitsPicker Imperial (ft, lbs, °F)").Do("tap ButtonNext").WaitFor("Page ProfilePage4");
                 phone.Do("tap ButtonNext").WaitFor("Page HomePage");
 
-                Open(phone, "IconSymptom", "Page SymptomPage1", true);
+                Open(phone, "Symptom", "Page SymptomPage1", true);
                 phone.Do("tap Fever").WaitFor("Page TemperaturePage", "Body temperature in °F", "Label label_units \"°F\"");
                 phone.Do("set DegreePicker 100.40").Do("tap ButtonSend").WaitFor("Page HomePage");
-                Open(phone, "IconDrink", "Label label_unit \"oz\"", true);
+                Open(phone, "Drink", "Label label_unit \"oz\"", true);
                 phone.Do("set DrinkPicker Tea").Do("set AmountPicker 8").Do("tap ButtonSend").WaitFor("Page HomePage");
-                Open(phone, "IconDrink", "Label \"Tea 8 oz\"");
+                Open(phone, "Drink", "Label \"Tea 8 oz\"");
 
                 var records = Records(backend, phone.Home, 2);
                 var fever = records.Single(r => (bool)r["TemperatureEvent"]);
@@ -157,7 +157,7 @@ namespace IBDFighter.Tests
             using (var phone = new Phone(backend, bare))
             {
                 phone.WaitFor("Page HomePage");
-                foreach (var (tile, asked) in new[] { ("IconDrink", false), ("IconMedicaments", true) })
+                foreach (var (tile, asked) in new[] { ("Drink", false), ("Medication", true) })
                 {
                     Open(phone, tile, "[alert] Unable to load the lists. Please try again later.", asked);
                     phone.Do("tap OK").WaitFor("Page HomePage");

@@ -81,7 +81,7 @@ namespace IBDFighter.Tests
 
         static void OpenFoodPage(Phone phone, bool firstTime)
         {
-            phone.Do("tap IconFood");
+            phone.Do("tap Food");
             if (firstTime)
             {
                 phone.WaitFor("Page EventTypeSelector");

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -103,7 +104,7 @@ namespace IBDFighter.Tests
     {
         readonly StringBuilder output = new StringBuilder();
         readonly Process process;
-        int mark;
+        int mark, showsSent;
 
         public readonly string Home;
 
@@ -128,21 +129,31 @@ namespace IBDFighter.Tests
             return this;
         }
 
-        /// <summary>Shows the screen until what it printed since the last wait holds every text; returns that output.</summary>
+        /// <summary>
+        /// Shows the screen until what it printed since the last wait holds every text; returns that output.
+        /// One show at a time, so no show still queued prints an earlier screen after the wait.
+        /// </summary>
         public string WaitFor(params string[] texts)
         {
             var deadline = DateTime.Now.AddSeconds(30);
             while (true)
             {
-                string seen = Output.Substring(mark);
-                if (texts.All(seen.Contains))
+                Thread.Sleep(200);
+                string printed = Output;
+                bool shown = Regex.Matches(printed, "^> show$", RegexOptions.Multiline).Count >= showsSent;
+                string seen = printed.Substring(mark);
+                if (shown && texts.All(seen.Contains))
                 {
+                    Thread.Sleep(150);
                     mark = Output.Length;
-                    return seen;
+                    return Output.Substring(printed.Length - seen.Length);
                 }
                 Assert.True(DateTime.Now < deadline && !process.HasExited, $"waited for \"{string.Join("\", \"", texts)}\", the app printed:\n{seen}");
-                Do("show");
-                Thread.Sleep(400);
+                if (shown)
+                {
+                    Do("show");
+                    showsSent++;
+                }
             }
         }
 

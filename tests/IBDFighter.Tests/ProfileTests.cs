@@ -17,7 +17,7 @@ namespace IBDFighter.Tests
         /// <summary>Records a drink from the home page (choosing "unrelated" the first time) and goes home.</summary>
         static string Drink(Phone phone, string drink, bool first = false)
         {
-            phone.Do("tap IconDrink");
+            phone.Do("tap Drink");
             if (first)
             {
                 phone.WaitFor("Page EventTypeSelector");
@@ -122,7 +122,7 @@ namespace IBDFighter.Tests
                 Open(phone, "addRecord", "HomePage");
                 phone.WaitFor("LastAddedRow2");
                 // Five recent drinks are kept and offered, one more than the default count.
-                phone.Do("tap IconDrink").WaitFor("Page DateTimeSelector");
+                phone.Do("tap Drink").WaitFor("Page DateTimeSelector");
                 phone.Do("tap eventNow").Do("tap ButtonNext").WaitFor("Page DrinkPage", "Water 200 ml", "Tea 200 ml", "Milk 200 ml", "Coffee 200 ml", "Beer 200 ml");
             }
         }

@@ -173,7 +173,7 @@ namespace IBDFighter.Tests
         /// <summary>Records cigarettes now from the home page and comes back to it.</summary>
         public static Phone Cigarettes(this Phone phone, string amount)
         {
-            phone.Do("tap IconCigarette").WaitFor("Page EventTypeSelector");
+            phone.Do("tap Cigarettes").WaitFor("Page EventTypeSelector");
             phone.Do("set RememberSwitch false").Do("tap ButtonNext").WaitFor("Page DateTimeSelector");
             phone.Do("tap ButtonNext").WaitFor("Page CigarettePage");
             phone.Do("set AmountPicker " + amount).Do("tap ButtonSend").WaitFor("Page HomePage");
