@@ -26,28 +26,6 @@ namespace IBDFighter.Tests
     {
         const string StoreLink = "[link] http://play.google.com/store/apps/details?id=com.brivaria.ibdfighter";
 
-        static HttpClient Client(Phone phone)
-        {
-            var account = JsonNode.Parse(File.ReadAllText(Path.Combine(phone.Home, "Documents", "accounts.json")))["IBD Fighter"][0];
-            var client = new HttpClient();
-            client.DefaultRequestHeaders.Add("X-User", (string)account["Username"]);
-            client.DefaultRequestHeaders.Add("X-Secret", (string)account["Properties"]["Password"]);
-            return client;
-        }
-
-        /// <summary>The json of the user's rows of a table on the backend, once there are count of them.</summary>
-        static JsonObject[] Rows(Backend backend, Phone phone, string table, int count)
-        {
-            using var client = Client(phone);
-            for (var deadline = DateTime.Now.AddSeconds(20); ; Thread.Sleep(500))
-            {
-                var rows = JsonNode.Parse(client.GetStringAsync($"{backend.Url}/v3/table-sync/exec?tableName={table}&sinceSeq=0").Result).AsArray()
-                    .Select(r => JsonNode.Parse((string)r["json"]).AsObject()).ToArray();
-                if (rows.Length >= count || DateTime.Now > deadline)
-                    return rows;
-            }
-        }
-
         [Fact]
         public void EachEntryIsPostedSyncedAndMarkedOnHomeAndIdeasAreSent()
         {
@@ -78,7 +56,7 @@ namespace IBDFighter.Tests
             phone.Open("Stress").Do("tap ButtonNext").Do("set IdeaEntry Noise").Do("tap SendIdea").WaitFor("Page StressPage1", "Thank you for your idea!");
             phone.Do("back").Do("back").Do("back").WaitFor("Page HomePage");
 
-            var records = Rows(backend, phone, "user_record", 7);
+            var records = backend.Rows(phone, "user_record", 7);
             Assert.Equal(7, records.Length);
             JsonObject[] Of(string evt) => records.Where(r => (bool)r[evt]).ToArray();
             Assert.Equal(3, (int)Of("CigaretteEvent").Single()["CigaretteAmount"]);
@@ -93,7 +71,7 @@ namespace IBDFighter.Tests
             Assert.Equal(0, (int)Of("MoodEvent").Single()["MoodLevel"]);
             Assert.Equal(4, (int)Of("RelaxEvent").Single()["RelaxId"]);
             Assert.Equal(new[] { "HomePage:More charts please", "StressPage:Noise" },
-                Rows(backend, phone, "user_comment", 2).Select(r => r["Category"] + ":" + r["Comment"]).OrderBy(c => c));
+                backend.Rows(phone, "user_comment", 2).Select(r => r["Category"] + ":" + r["Comment"]).OrderBy(c => c));
         }
 
         [Fact]
@@ -137,7 +115,7 @@ namespace IBDFighter.Tests
                 ["record_id"] = Guid.NewGuid().ToString(), ["created_at"] = now, ["updated_at"] = now, ["original_created_at"] = now,
                 ["original_updated_at"] = now, ["deleted"] = false, ["body"] = body.ToJsonString(),
             };
-            using (var client = Client(phone))
+            using (var client = backend.Client(phone))
                 client.Send(new HttpRequestMessage(HttpMethod.Post, backend.Url + "/v3/table-sync/exec?tableName=user_toaster")
                     { Content = new StringContent(new JsonArray(row).ToJsonString(), Encoding.UTF8, "application/json") }).EnsureSuccessStatusCode();
 

@@ -19,24 +19,6 @@ namespace IBDFighter.Tests
             return phone.Do("tap ButtonNext").WaitFor(page);
         }
 
-        /// <summary>The json of the user's records on the backend, once it holds count of them (home syncs on appearing).</summary>
-        static JsonNode[] Records(Backend backend, string home, int count)
-        {
-            var account = JsonNode.Parse(File.ReadAllText(Path.Combine(home, "Documents", "accounts.json")))["IBD Fighter"][0];
-            using var http = new HttpClient();
-            http.DefaultRequestHeaders.Add("X-User", (string)account["Username"]);
-            http.DefaultRequestHeaders.Add("X-Secret", (string)account["Properties"]["Password"]);
-            var deadline = DateTime.Now.AddSeconds(30);
-            while (true)
-            {
-                var rows = JsonNode.Parse(http.GetStringAsync(backend.Url + "/v3/table-sync/exec?tableName=user_record&sinceSeq=0").Result).AsArray();
-                if (rows.Count >= count)
-                    return rows.Select(r => JsonNode.Parse((string)r["json"])).ToArray();
-                Assert.True(DateTime.Now < deadline, $"the backend holds {rows.Count} of {count} records");
-                Thread.Sleep(500);
-            }
-        }
-
         [Fact]
         public void ATileAsksTheEventTypeUntilRememberedAndTheDatePageTakesLaterTimesRangesAndAChangedType()
         {
@@ -52,7 +34,7 @@ namespace IBDFighter.Tests
             phone.Do("tap ButtonNext").WaitFor("Page ToiletPage1");
             phone.Do("tap Scale2").WaitFor("Page ToiletPage2");
             phone.Do("tap Scale3").WaitFor("Page HomePage", "BoxView ToiletArrowUp", "LastRecordTimeRow1 \"08:30 Tuesday 5.3.2024\"");
-            var record = Records(backend, phone.Home, 1)[0];
+            var record = backend.Rows(phone, "user_record", 1)[0];
             Assert.Equal((int)new DateTimeOffset(new DateTime(2024, 3, 5, 8, 30, 0)).ToUnixTimeSeconds(), (int)record["EventTimestamp"]);
             Assert.Equal(2, (int)record["EventTypeDescriptor"]);
             Assert.Equal(2, (int)record["ToiletConsistence"]);
@@ -108,7 +90,7 @@ namespace IBDFighter.Tests
             Open(phone, "Medication", "Page MedicamentsPage");
             phone.Do("tap Budesonide 500 mg").WaitFor("Page HomePage");
 
-            var records = Records(backend, phone.Home, 7);
+            var records = backend.Rows(phone, "user_record", 7);
             JsonNode Of(string evt, int n = 0) => records.Where(r => (bool)r[evt]).ElementAt(n);
             Assert.Equal(new[] { 3, 4 }, new[] { (int)Of("StressEvent")["StressId"], (int)Of("StressEvent")["StressLevel"] });
             Assert.Equal(new[] { 2, 2 }, new[] { (int)Of("SymptomEvent")["SymptomId"], (int)Of("SymptomEvent")["SymptomLevel"] });
@@ -141,7 +123,7 @@ namespace IBDFighter.Tests
                 phone.Do("set DrinkPicker Tea").Do("set AmountPicker 8").Do("tap ButtonSend").WaitFor("Page HomePage");
                 Open(phone, "Drink", "Label \"Tea 8 oz\"");
 
-                var records = Records(backend, phone.Home, 2);
+                var records = backend.Rows(phone, "user_record", 2);
                 var fever = records.Single(r => (bool)r["TemperatureEvent"]);
                 var tea = records.Single(r => (bool)r["DrinkEvent"]);
                 Assert.Equal(38.0, Math.Round((double)fever["TemperatureValue"], 1));

@@ -99,20 +99,7 @@ namespace IBDFighter.Tests
         /// <summary>FoodId and FoodName of the user's food records the backend holds, once there are count of them.</summary>
         static (int, string)[] FoodRecords(Backend backend, Phone phone, int count)
         {
-            var account = JsonNode.Parse(File.ReadAllText(Path.Combine(phone.Home, "Documents", "accounts.json"))).AsObject().First().Value[0];
-            using var client = new HttpClient();
-            client.DefaultRequestHeaders.Add("X-User", (string)account["Username"]);
-            client.DefaultRequestHeaders.Add("X-Secret", (string)account["Properties"]["Password"]);
-            var deadline = DateTime.Now.AddSeconds(30);
-            while (true)
-            {
-                var rows = JsonNode.Parse(client.GetStringAsync(backend.Url + "/v3/table-sync/exec?tableName=user_record&sinceSeq=0").Result).AsArray();
-                var foods = rows.Select(r => JsonNode.Parse((string)r["json"])).Where(j => (bool)j["FoodEvent"])
-                    .Select(j => ((int)j["FoodId"], (string)j["FoodName"])).ToArray();
-                if (foods.Length >= count || DateTime.Now > deadline)
-                    return foods;
-                Thread.Sleep(500);
-            }
+            return backend.Rows(phone, "user_record", count).Where(j => (bool)j["FoodEvent"]).Select(j => ((int)j["FoodId"], (string)j["FoodName"])).ToArray();
         }
     }
 }

@@ -3,8 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
@@ -91,6 +93,30 @@ namespace IBDFighter.Tests
         }
 
         public string Output { get { lock (output) return output.ToString(); } }
+
+        /// <summary>A client that calls the backend as the user the phone is signed in as, from its account store.</summary>
+        public HttpClient Client(Phone phone)
+        {
+            var account = JsonNode.Parse(File.ReadAllText(Path.Combine(phone.Home, "Documents", "accounts.json")))["IBD Fighter"][0];
+            var client = new HttpClient();
+            client.DefaultRequestHeaders.Add("X-User", (string)account["Username"]);
+            client.DefaultRequestHeaders.Add("X-Secret", (string)account["Properties"]["Password"]);
+            return client;
+        }
+
+        /// <summary>The json of the phone's user's rows of a table, once the backend holds count of them (home syncs on appearing).</summary>
+        public JsonObject[] Rows(Phone phone, string table, int count)
+        {
+            using var client = Client(phone);
+            for (var deadline = DateTime.Now.AddSeconds(30); ; Thread.Sleep(500))
+            {
+                var rows = JsonNode.Parse(client.GetStringAsync($"{Url}/v3/table-sync/exec?tableName={table}&sinceSeq=0").Result).AsArray()
+                    .Select(r => JsonNode.Parse((string)r["json"]).AsObject()).ToArray();
+                if (rows.Length >= count)
+                    return rows;
+                Assert.True(DateTime.Now < deadline, $"the backend holds {rows.Length} of {count} {table} rows");
+            }
+        }
 
         public void Dispose()
         {
