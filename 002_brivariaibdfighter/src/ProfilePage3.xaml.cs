@@ -67,7 +67,7 @@ namespace brivaria.ibdfighter
                     ConvUnit convunit = new ConvUnit()
                     {
                         Value = i,
-                        Text =UnitsNet.Length.FromCentimeters( i ).FeetInches.ToString(),
+                        Text =UnitsNet.Length.FromCentimeters( Math.Round(i, 2) ).FeetInches.ToString(),
                     };
                     ListHeightImperial.Add(convunit);
                 }
