@@ -163,10 +163,7 @@ namespace IBDFighter.Tests
         /// <summary>Signs in to an existing account from the login page and leaves the phone on ProfilePage1.</summary>
         public static Phone SignIn(this Phone phone, string email, string password = "secret123")
         {
-            phone.WaitFor("Page MainLoginPage");
-            phone.Do("tap EmailSignIn").WaitFor("Page EmailLoginPage");
-            phone.Do("set emailaddress " + email).Do("tap ButtonNext").WaitFor("Page AlreadyRegisteredPage");
-            phone.Do("set entry_password " + password).Do("tap ButtonNext").WaitFor("Page ProfilePage1");
+            phone.OpenSignIn(email).Do("set entry_password " + password).Do("tap ButtonNext").WaitFor("Page ProfilePage1");
             return phone;
         }
 
