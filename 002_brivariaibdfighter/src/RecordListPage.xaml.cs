@@ -238,10 +238,9 @@ namespace brivaria.ibdfighter
                         {
                             txtCat = brivaria.ibdfighter.TxtResources.TxtResource.txt_record_category_stress;
 
-                            // A list lookup happens only when the id is below the list's count;
-                            // otherwise the raw id is shown as the detail text. The same rule
-                            // holds for drink, medicament, symptom, sport and relax.
-                            if (ListStress.Count > 0 && Convert.ToInt32(i.StressId) < ListStress.Count)
+                            // A list lookup happens when the list holds the id; otherwise the raw
+                            // id is shown. The same rule holds for drink, medicament, symptom, sport and relax.
+                            if (ListStress.Any(it => it.item_id == i.StressId))
                             {
                                 txtRec = ListStress.Where(it => it.item_id == i.StressId).First().getText();
 
@@ -265,7 +264,7 @@ namespace brivaria.ibdfighter
                         {
                             txtCat = brivaria.ibdfighter.TxtResources.TxtResource.txt_record_category_drink;
 
-                            if (ListDrink.Count > 0 && Convert.ToInt32(i.DrinkId) < ListDrink.Count)
+                            if (ListDrink.Any(it => it.item_id == i.DrinkId))
                             {
                                 txtRec = ListDrink.Where(it => it.item_id == i.DrinkId).First().getText();
                             }
@@ -286,7 +285,7 @@ namespace brivaria.ibdfighter
                         if (i.DrugsEvent)
                         {
                             txtCat = brivaria.ibdfighter.TxtResources.TxtResource.txt_record_category_medicaments;
-                            if (ListMedicament.Count > 0 && i.DrugsId < ListMedicament.Count)
+                            if (ListMedicament.Any(it => it.item_id == i.DrugsId))
                             {
                                 txtRec = ListMedicament.Where(it => it.item_id == i.DrugsId).First().getText();
                             }
@@ -300,7 +299,7 @@ namespace brivaria.ibdfighter
                         if (i.SymptomEvent)
                         {
                             txtCat = brivaria.ibdfighter.TxtResources.TxtResource.txt_record_category_symptom;
-                            if (ListSymptom.Count > 0 && i.SymptomId < ListSymptom.Count)
+                            if (ListSymptom.Any(it => it.item_id == i.SymptomId))
                             {
                                 txtRec = ListSymptom.Where(it => it.item_id == i.SymptomId).First().getText() + ", " + brivaria.ibdfighter.TxtResources.TxtResource.txt_record_symptom_level2 + " " + i.SymptomLevel.ToString() + "/5";
                             }
@@ -338,7 +337,7 @@ namespace brivaria.ibdfighter
                         if (i.SportEvent)
                         {
                             txtCat = brivaria.ibdfighter.TxtResources.TxtResource.txt_record_category_sport;
-                            if (ListSport.Count > 0 && Convert.ToInt32(i.SportId) < ListSport.Count)
+                            if (ListSport.Any(it => it.item_id == i.SportId))
                             {
                                 txtRec = ListSport.Where(it => it.item_id == i.SportId).First().getText();
                             }
@@ -361,7 +360,7 @@ namespace brivaria.ibdfighter
                         if (i.RelaxEvent)
                         {
                             txtCat = brivaria.ibdfighter.TxtResources.TxtResource.txt_record_category_relax;
-                            if (ListRelax.Count > 0 && Convert.ToInt32(i.RelaxId) < ListRelax.Count)
+                            if (ListRelax.Any(it => it.item_id == i.RelaxId))
                             {
                                 txtRec = ListRelax.Where(it => it.item_id == i.RelaxId).First().getText();
                             }

@@ -31,7 +31,7 @@ namespace brivaria.ibdfighter
                 {
                     var item2 = new ConvUnit
                     {
-                        Value = i,
+                        Value = Math.Round(i, 1),
                         Text = App.profile.AppUnits == Units.Metric ? Math.Round(i, 1).ToString() : Temperature.FromDegreesCelsius(i).DegreesFahrenheit.ToString("N2"),
                     };
 

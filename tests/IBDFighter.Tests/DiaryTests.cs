@@ -73,10 +73,10 @@ namespace IBDFighter.Tests
             phone.Do("tap Scale2").WaitFor("Page HomePage", "BoxView SymptomArrowUp");
             Open(phone, "Symptom", "Page SymptomPage1");
             phone.Do("tap Fever").WaitFor("Page TemperaturePage", "Body temperature in °C");
-            phone.Do("set DegreePicker 38.2").Do("tap ButtonSend").WaitFor("Page HomePage");
+            phone.Do("set DegreePicker 38.4").Do("tap ButtonSend").WaitFor("Page HomePage");
 
             Open(phone, "Drink", "Page DrinkPage", true);
-            phone.Do("set DrinkPicker Water").Do("set AmountPicker 250").Do("tap ButtonSend").WaitFor("Page HomePage", "BoxView DrinkArrowUp", "StackLayout LastAddedRow2");
+            phone.Do("set DrinkPicker Wine").Do("set AmountPicker 250").Do("tap ButtonSend").WaitFor("Page HomePage", "BoxView DrinkArrowUp", "StackLayout LastAddedRow2");
             Open(phone, "Medication", "Page MedicamentsPage", true);
             phone.Do("set MedicamentsPicker Budesonide").Do("set AmountPicker 500").Do("tap ButtonSend").WaitFor("Page HomePage", "BoxView MedicamentsArrowUp");
 
@@ -86,7 +86,7 @@ namespace IBDFighter.Tests
             phone.Do("back").WaitFor("Page DateTimeSelector");
             phone.Do("back").WaitFor("Page HomePage");
             Open(phone, "Drink", "Page DrinkPage");
-            phone.Do("tap Water 250 ml").WaitFor("Page HomePage");
+            phone.Do("tap Wine 250 ml").WaitFor("Page HomePage");
             Open(phone, "Medication", "Page MedicamentsPage");
             phone.Do("tap Budesonide 500 mg").WaitFor("Page HomePage");
 
@@ -95,12 +95,17 @@ namespace IBDFighter.Tests
             Assert.Equal(new[] { 3, 4 }, new[] { (int)Of("StressEvent")["StressId"], (int)Of("StressEvent")["StressLevel"] });
             Assert.Equal(new[] { 2, 2 }, new[] { (int)Of("SymptomEvent")["SymptomId"], (int)Of("SymptomEvent")["SymptomLevel"] });
             Assert.Equal(14, (int)Of("TemperatureEvent")["SymptomId"]);
-            Assert.Equal(38.2, Math.Round((double)Of("TemperatureEvent")["TemperatureValue"], 1));
+            Assert.Equal(38.4, (double)Of("TemperatureEvent")["TemperatureValue"]);
             for (int n = 0; n < 2; n++)
             {
-                Assert.Equal(new[] { 1, 250 }, new[] { (int)Of("DrinkEvent", n)["DrinkId"], (int)Of("DrinkEvent", n)["DrinkAmount"] });
+                Assert.Equal(new[] { 8, 250 }, new[] { (int)Of("DrinkEvent", n)["DrinkId"], (int)Of("DrinkEvent", n)["DrinkAmount"] });
                 Assert.Equal(new[] { 2, 500 }, new[] { (int)Of("DrugsEvent", n)["DrugsId"], (int)Of("DrugsEvent", n)["DrugsAmount"] });
             }
+
+            // The records list names the items and shows the temperature as picked.
+            phone.Do("menu").WaitFor("Page HamburgerPage");
+            phone.Do("tap showRecords").WaitFor("Page RecordListPage");
+            phone.Do("tap delColapsedChapter").WaitFor("Label \"Wine\"", "Label \"38.4\"");
         }
 
         [Fact]
