@@ -25,10 +25,10 @@ namespace brivaria.ibdfighter
             base.OnAppearing();
             App.apc.GA_TrackScreen(this.ToString());
 
-            // This runs on every appearance, so with launch mode "1" the analysis page is pushed
-            // again each time the main page reappears.
+            // With launch mode "1" the analysis page is pushed once, on the first appearance.
             if(_launchmode == "1")
             {
+                _launchmode = "0";
                 await App.apc.PushAsync(this.Detail.Navigation, new AnalysisPage(Helper.AnalysisMode.Observations));
                 IsPresented = false;
             }

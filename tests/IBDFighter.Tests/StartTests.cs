@@ -28,7 +28,18 @@ namespace IBDFighter.Tests
                 phone.Do("menu").WaitFor("Page HamburgerPage");
             }
             using (var phone = new Phone(backend, home, "1"))
+            {
+                // The observations open once: a type changed through the date page leads on to the entry.
                 phone.WaitFor("Page AnalysisPage");
+                phone.Do("back").WaitFor("Page HomePage");
+                phone.Do("tap IconToilet").WaitFor("Page EventTypeSelector");
+                phone.Do("tap ButtonNext").WaitFor("Page DateTimeSelector");
+                phone.Do("tap Change").WaitFor("Page EventTypeSelector");
+                phone.Do("tap ButtonNext").WaitFor("Page DateTimeSelector");
+                phone.Do("tap ButtonNext").WaitFor("Page ToiletPage1");
+                phone.Do("tap Scale2").WaitFor("Page ToiletPage2");
+                phone.Do("tap Scale3").WaitFor("Page HomePage");
+            }
         }
     }
 }
