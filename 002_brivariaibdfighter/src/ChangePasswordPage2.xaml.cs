@@ -74,7 +74,7 @@ namespace brivaria.ibdfighter
 
                 await DisplayAlert(TxtResource.txt_confirmation, TxtResource.txt_password_changed_ok, "OK");
                 // return to main profile page
-                ((MainPage)Application.Current.MainPage).Detail = new NavigationPage(new MainProfilePage(true))
+                ((MainPage)Application.Current.MainPage).Detail = new NavigationPage(new MainProfilePage(false))
                 {
                     BarBackgroundColor = Constants.BarBackgroundColor,
                     BarTextColor = Constants.BarTextColor

@@ -66,7 +66,7 @@ namespace brivaria.ibdfighter
                 {
                     ConvUnit convunit = new ConvUnit()
                     {
-                        Value = i,
+                        Value = Math.Round(i, 2),
                         Text =UnitsNet.Length.FromCentimeters( Math.Round(i, 2) ).FeetInches.ToString(),
                     };
                     ListHeightImperial.Add(convunit);

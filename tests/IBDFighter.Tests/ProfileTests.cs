@@ -40,7 +40,7 @@ namespace IBDFighter.Tests
                 phone.Do("set GenderPicker Woman").Do("tap ButtonNext").WaitFor("Page ProfilePage2");
                 phone.Do("set DiseasePicker Other").Do("set OtherDiseaseEntry Pouchitis").Do("tap ButtonNext").WaitFor("Page ProfilePage3");
                 phone.Do("set datepick 1990-05-17").Do("set UnitsPicker Imperial (ft, lbs, °F)").WaitFor("Your height (ft, in)", "5 ft 11 in | 6 ft 0 in | 6 ft 1 in");
-                phone.Do("set HeightPicker 5 ft 9 in").Do("set WeightPicker 176.4").Do("tap ButtonNext").WaitFor("Page ProfilePage4", "Biologics");
+                phone.Do("set HeightPicker 6 ft 0 in").Do("set WeightPicker 176.4").Do("tap ButtonNext").WaitFor("Page ProfilePage4", "Biologics");
                 phone.Do("set TreatmentPicker Biologics").Do("tap ButtonNext").WaitFor("Page HomePage");
                 home = phone.Home;
             }
@@ -48,7 +48,7 @@ namespace IBDFighter.Tests
             {
                 phone.WaitFor("Page HomePage");
                 Open(phone, "myProfile", "MainProfilePage");
-                phone.WaitFor("\"Woman\"", "\"Other\"", "\"Biologics\"", "\"5 ft 9 in\"", "\"176.4\"", "\"lbs\"", Age);
+                phone.WaitFor("\"Woman\"", "\"Other\"", "\"Biologics\"", "\"6 ft 0 in\"", "\"176.4\"", "\"lbs\"", Age);
                 phone.Do("tap Change your details").WaitFor("GenderPicker \"Woman\"");
                 phone.Do("set GenderPicker Man").Do("tap ButtonNext").WaitFor("Entry OtherDiseaseEntry \"Pouchitis\"");
                 phone.Do("set DiseasePicker Crohn's disease").Do("tap ButtonNext").WaitFor("datepick \"1990-05-17\"");
@@ -135,7 +135,7 @@ namespace IBDFighter.Tests
             phone.Register("about@example.com").FinishWizard();
             Open(phone, "aboutProject", "AboutPage");
             phone.WaitFor("applabel \"IBD Fighter v. 1.33\"");
-            phone.Do("tap Terms").WaitFor("[alert] END USER LICENSE AGREEMENT", "It does not replace medical advice");
+            Assert.DoesNotContain("<html>", phone.Do("tap Terms").WaitFor("[alert] END USER LICENSE AGREEMENT", "It does not replace medical advice"));
             phone.Do("tap OK").Do("tap Privacy").WaitFor("[link] https://www.app-site.example/privacy-policy.html");
             phone.Do("tap OpenSource").WaitFor("Page OpenSourcePage", "Swiper, v4.0.1");
             phone.Do("tap Newtonsoft.Json").WaitFor("[link] https://raw.githubusercontent.com/JamesNK/Newtonsoft.Json/master/LICENSE.md");
