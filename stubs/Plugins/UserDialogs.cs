@@ -1,5 +1,5 @@
 // Stand-in for Acr.UserDialogs (not served here): the loading and progress dialogs the app opens.
-// Plain: each dialog prints when it opens, when its percentage changes and when it closes.
+// Plain: each dialog prints when it opens, when its percentage changes while open and when it closes.
 using System;
 
 namespace Acr.UserDialogs
@@ -31,6 +31,7 @@ namespace Acr.UserDialogs
         {
             readonly string kind;
             int percent;
+            bool closed;
 
             public PrintedDialog(string kind, string title)
             {
@@ -41,10 +42,14 @@ namespace Acr.UserDialogs
             public int PercentComplete
             {
                 get => percent;
-                set { percent = value; Console.WriteLine($"[{kind}] {value}%"); }
+                set { percent = value; if (!closed) Console.WriteLine($"[{kind}] {value}%"); }
             }
 
-            public void Dispose() => Console.WriteLine($"[{kind}] done");
+            public void Dispose()
+            {
+                closed = true;
+                Console.WriteLine($"[{kind}] done");
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using SQLite;
 using Xunit;
@@ -99,6 +100,8 @@ namespace IBDFighter.Tests
             using (var phone = new Phone(backend).OpenSignIn("back@example.com"))
             {
                 phone.Do("set entry_password wrong1234").Do("tap ButtonNext").WaitFor("Wrong email or password.");
+                Thread.Sleep(2500);
+                Assert.DoesNotMatch(@"\[progress\] \d", phone.Output.Substring(phone.Output.LastIndexOf("[progress] done")));
                 phone.Do("set entry_password secret123").Do("tap ButtonNext").WaitFor("Page ProfilePage1", "Picker GenderPicker \"Woman\"");
                 Assert.Equal((string)account["secret"], (string)StoredAccount(phone)["Properties"]["Password"]);
                 Assert.Equal(1, Rows(phone, "user_record"));
@@ -133,6 +136,9 @@ namespace IBDFighter.Tests
             phone.Do("tap OK").Do("set entry_password secret123").Do("tap ButtonNext").WaitFor("Page ChangePasswordPage2");
             phone.Do("set entry_password newpass456").Do("tap ButtonNext").WaitFor("[alert] Your password has been changed.");
             phone.Do("tap OK").WaitFor("Page MainProfilePage");
+            phone.Do("tap Change your details").WaitFor("Page ProfilePage1");
+            foreach (var page in new[] { "ProfilePage2", "ProfilePage3", "ProfilePage4", "MainProfilePage" })
+                phone.Do("tap ButtonNext").WaitFor("Page " + page);
 
             var reply = Post(backend, "/v3/login/loginAttempt", new { email = "change@example.com", password = "newpass456" });
             Assert.Equal((string)reply.Body["secret"], (string)StoredAccount(phone)["Properties"]["Password"]);
