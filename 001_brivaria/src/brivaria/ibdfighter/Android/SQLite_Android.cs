@@ -22,20 +22,23 @@ namespace brivaria.ibdfighter.Android
             string documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal); 
             var path = Path.Combine(documentsPath, sqliteFilename);
 
-            // If the copy throws, the connection below still opens path.
+            // If the copy throws, the partial file is removed and the connection below opens a
+            // new database at path.
             try
             {
                 // Just copy to Documents/ folder. You should read it from there
                 if (!File.Exists(path))
                 {
-                    var s = Forms.Context.Resources.OpenRawResource(Resource.Raw.IbdSQLite);
-                    FileStream writeStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
-                    ReadWriteStream(s, writeStream);
+                    using (var s = Forms.Context.Resources.OpenRawResource(Resource.Raw.IbdSQLite))
+                    using (FileStream writeStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write))
+                    {
+                        ReadWriteStream(s, writeStream);
+                    }
                 }
             }
             catch (Exception)
             {
-                // ignored
+                File.Delete(path);
             }
             // Each call opens a new connection.
             var conn = new SQLite.SQLiteConnection(path);
