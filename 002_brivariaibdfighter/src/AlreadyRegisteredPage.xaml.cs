@@ -206,6 +206,11 @@ namespace brivaria.ibdfighter
                 await DisplayAlert("Error", TxtResource.txt_error_unable_to_process_request, "OK");
                 App.apc.PostException("AlreadyRegisteredPage::ButtonNext_Clicked:Exception " + except.ToString());
             }
+            finally
+            {
+                // A failed attempt stops the timer too.
+                bRunTimer = false;
+            }
         }
     }
 }

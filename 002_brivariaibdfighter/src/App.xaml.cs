@@ -474,7 +474,7 @@ namespace brivaria.ibdfighter
             {
                 BasedOn = labelTitleStyle
             };
-            Resources.Add("labelLinkStyle", labelMainLinkStyle);
+            Resources.Add("labelLinkStyle", labelLinkStyle);
 
 
 

@@ -355,9 +355,9 @@ namespace brivaria.ibdfighter
                         {
                             await App.apc.PostTableContentAsync("user_comment", Newtonsoft.Json.JsonConvert.SerializeObject(record_user_comment.ToList()));
                             App.context.postseq_user_comment = maxSeq;
-                            // Comments are wiped locally once uploaded, so the comment table only
-                            // ever holds rows still waiting to be sent.
-                            DeletCommentsFromDB();
+                            // Uploaded comments are deleted locally; one saved during the upload has a
+                            // higher sequence and stays to be sent next time.
+                            DeletCommentsFromDB(maxSeq);
                         }
 
                         maxSeq = App.context.MasterSequence;
@@ -366,9 +366,9 @@ namespace brivaria.ibdfighter
                         {
                             await App.apc.PostTableContentAsync("user_exception", Newtonsoft.Json.JsonConvert.SerializeObject(record_user_exception.ToList()));
                             App.context.postseq_user_exception = maxSeq;
-                            // Exception rows are also dropped after upload, which keeps the
-                            // 100-row cap in PostException measured against reports not yet sent.
-                            DeletExceptionsFromDB();
+                            // Uploaded exception rows are also dropped, which keeps the 100-row cap
+                            // in PostException measured against reports not yet sent.
+                            DeletExceptionsFromDB(maxSeq);
                         }
 
                         maxSeq = App.context.MasterSequence;
@@ -658,14 +658,14 @@ namespace brivaria.ibdfighter
             DeleteDataFromDB();
         }
 
-        public void DeletExceptionsFromDB()
+        public void DeletExceptionsFromDB(long lSequence)
         {
-            Database.DeleteExceptionTable();
+            Database.DeleteExceptionTable(lSequence);
         }
 
-        public void DeletCommentsFromDB()
+        public void DeletCommentsFromDB(long lSequence)
         {
-            Database.DeleteCommentTable();
+            Database.DeleteCommentTable(lSequence);
         }
 
         /// <summary>

@@ -89,12 +89,12 @@ namespace brivaria.ibdfighter
         }
 
         /// <summary>
-        /// query is appended unencoded, so spaces or "&amp;" in a search term change the URL.
+        /// query is escaped, so spaces or "&amp;" in a search term stay part of the term.
         /// </summary>
         public async Task<List<Recipe>> GetRecipesAsync(string query)
         {
             return await restService.RestExecute<List<Recipe>>(SERVICE_URL, ENDPOINT_RECIPES,
-                "?query=" + query,
+                "?query=" + Uri.EscapeDataString(query),
                 new Dictionary<string, string>
                 {
                     { "X-User", App.storeService.UserGuid },
@@ -121,7 +121,7 @@ namespace brivaria.ibdfighter
         public async Task<List<Ingredient>> GetIngredientsAsync(string query)
         {
             return await restService.RestExecute<List<Ingredient>>(SERVICE_URL, ENDPOINT_INGREDIENTS,
-                "?query=" + query,
+                "?query=" + Uri.EscapeDataString(query),
                 new Dictionary<string, string>
                 {
                     { "X-User", App.storeService.UserGuid },

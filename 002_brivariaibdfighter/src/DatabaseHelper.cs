@@ -79,11 +79,11 @@ namespace brivaria.ibdfighter
             }
         }
 
-        public void DeleteExceptionTable()
+        public void DeleteExceptionTable(long lSequence)
         {
             try
             {
-                database.Execute("DELETE FROM user_exception");
+                database.Execute("DELETE FROM user_exception WHERE sync_sequence <= ?", lSequence);
             }
             catch (Exception ex)
             {
@@ -91,11 +91,11 @@ namespace brivaria.ibdfighter
             }
         }
 
-        public void DeleteCommentTable()
+        public void DeleteCommentTable(long lSequence)
         {
             try
             {
-                database.Execute("DELETE FROM user_comment");
+                database.Execute("DELETE FROM user_comment WHERE sync_sequence <= ?", lSequence);
             }
             catch (Exception ex)
             {

@@ -74,7 +74,7 @@ namespace brivaria.ibdfighter
         {
             try
             {
-                if (Regex.Match(emailaddress.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Success)
+                if (Regex.Match(emailaddress.Text, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$").Success)
                 {
                     bool success = false;
                     // The loading dialog is disposed when the using block ends, so it is closed

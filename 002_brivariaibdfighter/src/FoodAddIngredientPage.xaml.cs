@@ -180,13 +180,6 @@ namespace brivaria.ibdfighter
                         searchIngredients.Add(new SelectionItem() { id=i.id, Text = i.title });
                     }
                 }
-                await BeginInvokeOnMainThreadAsync(() =>
-                                            {
-                                                ActIndicator.IsVisible = false;
-                                                ActIndicator.IsRunning = false;
-                                                CreateSearchIngredientsResultStackLayout();
-                                            });
-
             }
             catch (RestExceptionHandler ex)
             {
@@ -196,6 +189,16 @@ namespace brivaria.ibdfighter
             catch (Exception e)
             {
                 App.apc.HandleException(e, "FoodAddIngredientPage::SearchIngredients:Exception");
+            }
+            finally
+            {
+                // Also after a failed lookup, so the indicator never stays spinning.
+                await BeginInvokeOnMainThreadAsync(() =>
+                                            {
+                                                ActIndicator.IsVisible = false;
+                                                ActIndicator.IsRunning = false;
+                                                CreateSearchIngredientsResultStackLayout();
+                                            });
             }
 
         }

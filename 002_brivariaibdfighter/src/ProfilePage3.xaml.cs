@@ -96,8 +96,8 @@ namespace brivaria.ibdfighter
                 //populate pickers with values according to units (default is metric)
                 if (App.profile.AppUnits == Units.Metric)
                 {
-                    // Both systems read the same centimetre and kilogram profile values, so
-                    // switching units reselects the nearest equivalent entry.
+                    // Both systems hold centimetre and kilogram values, so switching units
+                    // reselects the nearest equivalent of the current choice.
                     PopulatePicker(ref HeightPicker, ListHeightMetric, App.profile.Height);
                     PopulatePicker(ref WeightPicker, ListWeightMetric, App.profile.Weight);
                     height_label.Text = TxtResource.txt_your_height_metric;
@@ -162,13 +162,17 @@ namespace brivaria.ibdfighter
         {
             try
             {
+                // The values chosen in the other system carry over; before the pickers are filled,
+                // the stored profile values are used.
+                double height = HeightPicker.SelectedIndex == -1 ? App.profile.Height : (UnitsPicker.SelectedIndex == 0 ? ListHeightImperial : ListHeightMetric)[HeightPicker.SelectedIndex].Value;
+                double weight = WeightPicker.SelectedIndex == -1 ? App.profile.Weight : (UnitsPicker.SelectedIndex == 0 ? ListWeightImperial : ListWeightMetric)[WeightPicker.SelectedIndex].Value;
                 //populate pickers with units corresponding to corresponding converted values and reset text accordingly
                 if (UnitsPicker.SelectedIndex == 0)
                 {
                     // The pickers are rebuilt from the lists that ButtonNext_Clicked later
                     // indexes, so picker positions and list positions must stay aligned.
-                    PopulatePicker(ref HeightPicker, ListHeightMetric, App.profile.Height);
-                    PopulatePicker(ref WeightPicker, ListWeightMetric, App.profile.Weight);
+                    PopulatePicker(ref HeightPicker, ListHeightMetric, height);
+                    PopulatePicker(ref WeightPicker, ListWeightMetric, weight);
                     height_label.Text = TxtResource.txt_your_height_metric;
                     HeightPicker.Title = TxtResource.txt_set_your_height_metric;
                     weight_label.Text = TxtResource.txt_your_weight_metric;
@@ -176,8 +180,8 @@ namespace brivaria.ibdfighter
                 }
                 else
                 {
-                    PopulatePicker(ref HeightPicker, ListHeightImperial, App.profile.Height);
-                    PopulatePicker(ref WeightPicker, ListWeightImperial, App.profile.Weight);
+                    PopulatePicker(ref HeightPicker, ListHeightImperial, height);
+                    PopulatePicker(ref WeightPicker, ListWeightImperial, weight);
                     height_label.Text = TxtResource.txt_your_height_imperial;
                     HeightPicker.Title = TxtResource.txt_set_your_height_imperial;
                     weight_label.Text = TxtResource.txt_your_weight_imperial;

@@ -201,11 +201,11 @@ namespace brivaria.ibdfighter
 
                 IEnumerable<user_record> drs = App.apc.GetUserRecords(iRecCount);
 
-                // A null or empty result shows the noRecords panel and hides the list.
+                // A null or empty result shows the noRecords panel and hides the list. FillData
+                // runs inside Task.Run, so the panels are switched on the main thread.
                 if (drs != null && drs.Count() > 0)
                 {
-                    noRecords.IsVisible = false;
-                    enteredRecords.IsVisible = true;
+                    Device.BeginInvokeOnMainThread(() => { noRecords.IsVisible = false; enteredRecords.IsVisible = true; });
 
                     int j = 0;
                     foreach (user_record data in drs)
@@ -217,7 +217,7 @@ namespace brivaria.ibdfighter
 
                         // common for any category
                         ListItem itm = new ListItem();
-                        // RawDateTime holds only the UTC date and is used as the day-group key.
+                        // RawDateTime holds only the local date and is used as the day-group key.
                         // DateTime is the short local time ("t"), and DateTimeFull is the local
                         // short date plus time ("g"), both in the current culture.
                         itm.RawDateTime = InterfaceHelper.FromUnixTimeSeconds(i.EventTimestamp).Date;
@@ -391,8 +391,7 @@ namespace brivaria.ibdfighter
                 }
                 else
                 {
-                    noRecords.IsVisible = true;
-                    enteredRecords.IsVisible = false;
+                    Device.BeginInvokeOnMainThread(() => { noRecords.IsVisible = true; enteredRecords.IsVisible = false; });
                 }
 
                 CreateRecordsGrid();
@@ -454,9 +453,7 @@ namespace brivaria.ibdfighter
             // j is reset here to count day groups. It also sets the row shading of each group, so
             // every row in one day shares the same style.
             j = 0;
-            // Groups on RawDateTime, which is the date part of the UTC time, while the row times
-            // shown are local, so a record near midnight can sit under a day that differs from its
-            // local date.
+            // Groups on RawDateTime, the local date, the same day as the row times shown.
             var years = readonly_data.GroupBy(x => x.RawDateTime);
             foreach (var year in years)
             {

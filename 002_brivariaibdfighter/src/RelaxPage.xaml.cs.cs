@@ -11,7 +11,7 @@ namespace brivaria.ibdfighter
 	public partial class RelaxPage : ContentPage
 	{
 		private UserRecord record;
-		private ObservableCollection<list_relax> ListRelax;
+		private ObservableCollection<list_relax> ListRelax = new ObservableCollection<list_relax>();
 
 		public RelaxPage(UserRecord item)
 		{

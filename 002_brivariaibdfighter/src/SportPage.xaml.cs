@@ -13,7 +13,7 @@ namespace brivaria.ibdfighter
 	public partial class SportPage : ContentPage
 	{
 		private UserRecord record;
-		private ObservableCollection<list_sport> ListSport;
+		private ObservableCollection<list_sport> ListSport = new ObservableCollection<list_sport>();
 
 		/// <summary>
 		/// Builds both tappable lists once, at construction; any exception is reported and leaves
@@ -106,8 +106,7 @@ namespace brivaria.ibdfighter
 		{
 			base.OnAppearing();
 
-			// ListSport stays null if the constructor threw before the list was loaded, so this
-			// check relies on construction getting that far.
+			// ListSport stays empty if the constructor threw before the list was loaded.
 			if (ListSport.Count == 0)
 			{
 				// An empty activity list leaves nothing to pick, so the user is warned and sent

@@ -58,7 +58,7 @@ namespace IBDFighter.Tests
             phone.Do("set emailaddress bad@x").Do("tap ButtonNext").WaitFor("This does not look like a valid email address.");
             phone.Do("tap Terms").WaitFor("[alert] END USER LICENSE AGREEMENT", "END-USER LICENCE AGREEMENT");
             phone.Do("tap OK").Do("tap Privacy").WaitFor("[link] https://www.healthapp.example/privacy-policy.html");
-            phone.Do("set emailaddress new@example.com").Do("tap ButtonNext").WaitFor("Page NewRegistrationPage");
+            phone.Do("set emailaddress new@mail.example.info").Do("tap ButtonNext").WaitFor("Page NewRegistrationPage");
             phone.Do("back").WaitFor("Page EmailLoginPage");
             phone.Do("set emailaddress known@example.com").Do("tap ButtonNext").WaitFor("Page AlreadyRegisteredPage");
         }

@@ -20,6 +20,9 @@ namespace IBDFighter.Tests
             OpenFoodPage(phone, true);
             Search(phone, "Lasagne").WaitFor("Page FoodSearchNoResultsPage", "\"Lasagne\"");
             phone.Do("tap ButtonSearchAgain").WaitFor("Page FoodPage");
+            // The whole term is searched: an "&" in it starts no other parameter.
+            Search(phone, "Salmon & spinach").WaitFor("Page FoodSearchNoResultsPage", "\"Salmon & spinach\"");
+            phone.Do("tap ButtonSearchAgain").WaitFor("Page FoodPage");
             Search(phone, "Lasagne").WaitFor("Page FoodSearchNoResultsPage");
             phone.Do("tap linkAddNewFood").WaitFor("Page FoodCustomEntryPage", "Label labelTitle \"Add food\"", "Entry FoodEntry \"Lasagne\"",
                 "Button ButtonContinue \"Save and finish\" disabled");
@@ -76,6 +79,12 @@ namespace IBDFighter.Tests
 
             Search(phone, "Porridge").WaitFor("[alert] Error", "[alert] buttons: OK");
             phone.Do("tap OK").WaitFor("Page FoodPage");
+            // A failed ingredient lookup leaves no spinning indicator behind.
+            phone.Do("tap linkAddNewFood").WaitFor("Page FoodCustomEntryPage");
+            phone.Do("tap linkShowIngredients").Do("tap AddIngredient").WaitFor("Page FoodAddIngredientPage");
+            phone.Do("set IngredientSearch Rice");
+            Thread.Sleep(3000);
+            Assert.DoesNotContain("ActIndicator", phone.WaitFor("Page FoodAddIngredientPage"));
             Assert.DoesNotContain("FoodLastSelection", File.ReadAllText(Path.Combine(phone.Home, "Documents", "settings.prefs.json")));
         }
 

@@ -39,7 +39,9 @@ namespace IBDFighter.Tests
                 phone.Register("wizard@example.com");
                 phone.Do("set GenderPicker Woman").Do("tap ButtonNext").WaitFor("Page ProfilePage2");
                 phone.Do("set DiseasePicker Other").Do("set OtherDiseaseEntry Pouchitis").Do("tap ButtonNext").WaitFor("Page ProfilePage3");
-                phone.Do("set datepick 1990-05-17").Do("set UnitsPicker Imperial (ft, lbs, °F)").WaitFor("Your height (ft, in)", "5 ft 11 in | 6 ft 0 in | 6 ft 1 in");
+                // The height and weight chosen carry over to the other system.
+                phone.Do("set datepick 1990-05-17").Do("set HeightPicker 182").Do("set WeightPicker 80").Do("set UnitsPicker Imperial (ft, lbs, °F)")
+                    .WaitFor("Your height (ft, in)", "HeightPicker \"6 ft 0 in\"", "WeightPicker \"176.4\"", "5 ft 11 in | 6 ft 0 in | 6 ft 1 in");
                 phone.Do("set HeightPicker 6 ft 0 in").Do("set WeightPicker 176.4").Do("tap ButtonNext").WaitFor("Page ProfilePage4", "Biologics");
                 phone.Do("set TreatmentPicker Biologics").Do("tap ButtonNext").WaitFor("Page HomePage");
                 home = phone.Home;

@@ -24,7 +24,7 @@ namespace brivaria.ibdfighter.TxtResources
 
             // Uses the current UI culture at the moment the markup loads; a missing key yields
             // null, not an exception.
-            return TxtResource.ResourceManager.GetString(Text, CultureInfo.CurrentCulture);
+            return TxtResource.ResourceManager.GetString(Text, CultureInfo.CurrentUICulture);
         }
     }
 
